@@ -1,0 +1,36 @@
+using System;
+using System.IO;
+using System.Text;
+
+namespace xpconv {
+  public class Program8X {
+    public string Filename { get; set; }
+    public byte[] Data { get; set; }
+
+    public Program8X (string Filename, byte[] Data) {
+      this.Filename = Filename;
+      this.Data = Data;
+    }
+
+    public static Program8X FromStream (Stream stream) {
+      byte[] filename = new byte[8];
+      byte[] filesize = new byte[2];
+
+      // The name is the 8 bytes at 0x3C, read as ASCII with any padding kept.
+      stream.Position = 0x3C;
+      stream.Read (filename, 0, 8);
+      string my_filename = new string(Encoding.ASCII.GetString(filename).ToCharArray());
+
+      stream.Position = 0x46;
+      stream.Read (filesize, 0, 2);
+      // Stored size minus 2, so a stored 0x0010 gives a 14-byte buffer.
+      ushort my_length = (ushort)(BitConverter.ToUInt16 (filesize, 0) - 0x2);
+
+      stream.Position = 0x4C;
+      byte[] file_contents = new byte[my_length];
+      stream.Read (file_contents, 0, my_length - 2);
+
+      return new Program8X (my_filename, file_contents);
+    }
+  }
+}
