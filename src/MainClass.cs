@@ -20,7 +20,7 @@ namespace xpconv {
         return -1;
       } else {
         try {
-          FileStream fs = File.OpenRead (args[0]);
+          using FileStream fs = File.OpenRead (args[0]);
           Program8X progfile = Program8X.FromStream (fs);
           // The input is closed before writing, so the same path can also be given as the output.
           fs.Close();

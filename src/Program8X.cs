@@ -24,7 +24,7 @@ namespace xpconv {
       stream.Position = 0x46;
       stream.Read (filesize, 0, 2);
       // Stored size minus the 2-byte token count; the code is 2 bytes fewer, past the AsmPrgm token.
-      ushort my_length = (ushort)(BitConverter.ToUInt16 (filesize, 0) - 0x2);
+      int my_length = BitConverter.ToUInt16 (filesize, 0) - 0x2;
 
       stream.Position = 0x4C;
       byte[] file_contents = new byte[my_length - 2];
