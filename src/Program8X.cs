@@ -19,7 +19,7 @@ namespace xpconv {
       // The name is the 8 bytes at 0x3C, read as ASCII without its trailing zero padding.
       stream.Position = 0x3C;
       stream.Read (filename, 0, 8);
-      string my_filename = new string(Encoding.ASCII.GetString(filename).TrimEnd('\0').ToCharArray());
+      string my_filename = Encoding.ASCII.GetString (filename).TrimEnd ('\0');
 
       stream.Position = 0x46;
       stream.Read (filesize, 0, 2);
